@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class EventSequencePair
+{
+	public CharacterEvent characterEvent;
+	public EffectSequence sequence;
+}
