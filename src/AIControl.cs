@@ -14,6 +14,7 @@ public class AIControl : BaseControls
 
     protected override void OnAwake()
     {
+        base.OnAwake();
         myAttack = GetComponent<BaseAttack>();
     }
 

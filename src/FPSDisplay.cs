@@ -38,4 +38,9 @@ public class FPSDisplay : MonoBehaviour {
 			}
 		}
 	}
+
+	private void OnGUI()
+	{
+		GUI.Label(displayRect, format);
+	}
 }

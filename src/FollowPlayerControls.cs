@@ -39,6 +39,7 @@ public class FollowPlayerControls : BaseControls
 
     protected override void OnAwake()
     {
+        base.OnAwake();
         float t = gameCharacter.GetStatAsFloat("Threshold", 0.0f);
         // The threshold is squared once here, so 3 becomes 9.
         sqrThreshold = t * t;

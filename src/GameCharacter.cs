@@ -546,6 +546,8 @@ public class GameCharacter : Entity
 	{
 		if(dead)
 			return;
+		if(Tilemap.instance != null)
+			position = Tilemap.instance.GetWorldToMapPosition(cachedPosition);
 
 		if(!isActive)
 		{
@@ -942,4 +944,5 @@ public class GameCharacter : Entity
 			controller.enabled = true;
 		}
 	}
+	public static class State { public const int Knockback = 0x8; }
 }

@@ -87,5 +87,6 @@ public class TapToMoveControl : BaseControls
 
     protected override void OnAwake()
     {
+        base.OnAwake();
     }
 }

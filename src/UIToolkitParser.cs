@@ -26,7 +26,7 @@ public class UIToolkitParser : UIParser
         if (uiTextsPerAtlas == null)
             uiTextsPerAtlas = new System.Collections.Generic.Dictionary<string, UIText>();
 
-        uiTextsPerAtlas.Add(currentAtlas, uiText);
+        uiTextsPerAtlas[currentAtlas] = uiText;
     }
 
     /// <summary>

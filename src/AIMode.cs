@@ -1,0 +1,5 @@
+// What an AI character does about the player.
+public enum AIMode
+{
+	Follow, Stand, Charge
+}

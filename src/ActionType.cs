@@ -1,0 +1,5 @@
+// What an entity is interacted with for.
+public enum ActionType
+{
+	PickUp
+}

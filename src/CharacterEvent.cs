@@ -1,0 +1,5 @@
+// Character events that start an effect sequence.
+public enum CharacterEvent
+{
+	None, Awake
+}

@@ -1,0 +1,5 @@
+// Kinds of event instruction.
+public enum InstructionType
+{
+	Condition, Action
+}

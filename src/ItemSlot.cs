@@ -1,0 +1,5 @@
+// Where an item is equipped.
+public enum ItemSlot
+{
+	Weapon
+}
