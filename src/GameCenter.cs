@@ -197,6 +197,7 @@ public class AGSSyncableNumberList : AGSSyncableList
 
         if (jvalues == null || jvalues.Length == 0)
         {
+            UnityEngine.AndroidJNI.PopLocalFrame(IntPtr.Zero);
             return null;
         }
 
@@ -276,6 +277,7 @@ public class AGSSyncableStringList : AGSSyncableList
 
         if (jvalues == null || jvalues.Length == 0)
         {
+            UnityEngine.AndroidJNI.PopLocalFrame(IntPtr.Zero);
             return null;
         }
 
@@ -337,9 +339,9 @@ public class AGSSyncableStringSet : AGSSyncable
 
         HashSet<AGSSyncableStringElement> set = new HashSet<AGSSyncableStringElement>();
         UnityEngine.AndroidJavaObject jvalues = javaObject.Call<UnityEngine.AndroidJavaObject>("getValues");
-        if (jvalues == null) return set;
+        if (jvalues == null) { UnityEngine.AndroidJNI.PopLocalFrame(IntPtr.Zero); return set; }
         UnityEngine.AndroidJavaObject iter = jvalues.Call<UnityEngine.AndroidJavaObject>("iterator");
-        if (iter == null) return set;
+        if (iter == null) { UnityEngine.AndroidJNI.PopLocalFrame(IntPtr.Zero); return set; }
 
         // The Java collection is walked with its own iterator, because it is a Java Set and not an
         // array. Null elements are skipped.

@@ -24,9 +24,8 @@ public class StringTools {
 	}
 	
 	public static Color ParseColor(string value) {
-		// Accepts text like "RGBA(1, 0.5, 0, 1)"; splitting on spaces leaves trailing commas
-		// unless float.Parse accepts them.
-		value = value.Replace("RGBA(", string.Empty).Replace(")", string.Empty);
+		// Accepts text like "RGBA(1, 0.5, 0, 1)" or "1 0.5 0 1".
+		value = value.Replace("RGBA(", string.Empty).Replace(")", string.Empty).Replace(",", string.Empty);
 		
 		var floatValues = ParseFloatList(value, " ");
 		for (int i = 0; i < floatValues.Length; i++) {

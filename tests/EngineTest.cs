@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +11,8 @@ public abstract class EngineTest
 	{
 		Host.Reset();
 		GameData.loadGame = false;
+		foreach (string field in new[] { "levelDatas", "nextLevel", "loadCharacter" })
+			typeof(GameData).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		Game.Register();
 	}
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -23,7 +22,7 @@ public class UITests : EngineTest
 
 	static List<UITextInstance> Texts()
 	{
-		return (List<UITextInstance>)typeof(UIText).GetField("textInstances", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Parser.GetUIText());
+		return Parser.GetUIText().textInstances;
 	}
 
 	/// <summary>A press on screen at the layout's top-left point p.</summary>

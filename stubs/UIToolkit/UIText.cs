@@ -10,7 +10,7 @@ public class UIText
 {
 	public UITextLineWrapMode wrapMode;
 	public float lineWrapWidth;
-	internal List<UITextInstance> textInstances = new List<UITextInstance>();
+	public List<UITextInstance> textInstances = new List<UITextInstance>();
 
 	public UIText(UIToolkit manager, string fontName, string textureName) {}
 
