@@ -77,7 +77,10 @@ public static class Program
 		GameCharacter player = GameData.instance.GetPlayer();
 		string seen = Application.loadedLevelName + ": ";
 		seen += player == null ? "no player" : "player at " + player.transform.position + " hp " + player.hitpoints + "/" + player.maxHitpoints;
-		seen += ", enemies " + GameData.instance.monsters;
+		GameCharacter enemy = player == null ? null : GameData.instance.FindNearestEnemyTo(player);
+		seen += ", enemies " + GameData.instance.GetEnemiesAsGameObjects().Length;
+		if (enemy != null)
+			seen += " (nearest " + Vector3.Distance(enemy.cachedPosition, player.cachedPosition).ToString("F1") + " away)";
 		if (player != null && player.GetComponent<Inventory>().Count > 0)
 			seen += ", carrying " + player.GetComponent<Inventory>()[0].name;
 		if (player != null && player.quests.HasQuest("FindTheCoin"))

@@ -10,6 +10,7 @@ public abstract class EngineTest
 	protected EngineTest()
 	{
 		Host.Reset();
+		Host.echo = false;
 		GameData.loadGame = false;
 		foreach (string field in new[] { "levelDatas", "nextLevel", "loadCharacter" })
 			typeof(GameData).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

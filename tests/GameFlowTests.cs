@@ -185,6 +185,17 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
+    public void SaveGameReadsBackWhatItWroteAndNullForMissingOrBrokenFiles()
+    {
+        var door = new SerializableDictionary<string, SerializableDictionary<string, string>> { { "Door", new SerializableDictionary<string, string> { { "State", "Open" } } } };
+        SaveGame.SaveToFile(new SerializableDictionary<string, LevelData> { { "Start", new LevelData { data = door } } }, "levels.save");
+        Assert.Equal("Open", ((SerializableDictionary<string, LevelData>)SaveGame.LoadFromFile("levels.save"))["Start"].data["Door"]["State"]);
+        Assert.Null(SaveGame.LoadFromFile("none.save"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "bad.save"), "x");
+        Assert.Null(SaveGame.LoadFromFile("bad.save"));
+    }
+
+    [Fact]
     public void Job04_SessionValuesAreKeptByKey()
     {
         GameData.instance.Set("Gold", "1");

@@ -29,7 +29,7 @@ namespace UnityEngine
 		public static List<string> log = new List<string>();
 		public static int errors;
 		/// <summary>Whether the log is also printed to the console.</summary>
-		public static bool echo;
+		public static bool echo = true;
 		/// <summary>The point that a GUI.Button under it sees clicked in the next frame.</summary>
 		public static Vector2? click;
 		/// <summary>What OnGUI drew in the last frame, one line a call.</summary>
