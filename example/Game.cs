@@ -94,6 +94,8 @@ public static class Game
 				tile.AddComponent<Tile>().walkable = true;
 				var box = tile.AddComponent<Collider>();
 				box.center = new Vector3(0, -0.5f, 0);
+				if (!first && x == -2 && z == 0)
+					tile.AddComponent<LevelExit>().level = "Start";
 			}
 		var door = Entity<Entity>("Door", "State=Closed");
 		door.AddComponent<Persistent>().savedVariables = new[] { "State" };

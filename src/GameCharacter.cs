@@ -944,5 +944,10 @@ public class GameCharacter : Entity
 			controller.enabled = true;
 		}
 	}
-	public static class State { public const int Knockback = 0x8; }
+	
+	public static class State
+	{
+		// No state carries a knockback code yet, so it takes the next free bit after CharacterState's.
+		public const int Knockback = 0x8;
+	}
 }

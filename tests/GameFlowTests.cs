@@ -185,6 +185,19 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
+    public void SteppingOnTheExitTileTakesThePlayerToItsLevel()
+    {
+        StartGame();
+        GameData.instance.LoadLevel("Level2");
+        Frames(2);
+        Host.SetAxis("Horizontal", -1);
+        Frames(20);
+        Assert.Equal("Level2", Application.loadedLevelName);
+        Frames(20);
+        Assert.Equal("Start", Application.loadedLevelName);
+    }
+
+    [Fact]
     public void SaveGameReadsBackWhatItWroteAndNullForMissingOrBrokenFiles()
     {
         var door = new SerializableDictionary<string, SerializableDictionary<string, string>> { { "Door", new SerializableDictionary<string, string> { { "State", "Open" } } } };
