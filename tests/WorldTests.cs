@@ -178,7 +178,7 @@ public class WorldTests : EngineTest
 		f.rotation = Quaternion.identity;
 		Frames(1);
 		Near(-cam.forward, b.forward);
-		Near(cam.up, b.up);
+		Near(cam.rotation * Vector3.up, b.rotation * Vector3.up);
 		Near(Quaternion.Euler(new Vector3(0, 30, 0)) * Vector3.forward, f.forward);
 	}
 

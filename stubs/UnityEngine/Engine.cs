@@ -74,11 +74,8 @@ namespace UnityEngine
 		public static bool GetButton(string name) { return held.Contains("button" + name); }
 		public static bool GetButtonDown(string name) { return Down("button" + name); }
 		public static bool GetButtonUp(string name) { return Up("button" + name); }
-		public static bool GetKey(KeyCode key) { return held.Contains("key" + key); }
-		public static bool GetKeyDown(KeyCode key) { return Down("key" + key); }
 		public static bool GetKeyUp(KeyCode key) { return Up("key" + key); }
 		public static bool GetMouseButton(int button) { return held.Contains("mouse" + button); }
-		public static bool GetMouseButtonDown(int button) { return Down("mouse" + button); }
 		public static bool GetMouseButtonUp(int button) { return Up("mouse" + button); }
 	}
 
