@@ -22,6 +22,7 @@ namespace UnityEngine
 		static HashSet<string> touching = new HashSet<string>();
 		internal static int prefabDepth, building;
 		internal static string levelToLoad;
+		static string tempSave;
 		internal static AsyncOperation levelOperation;
 		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
@@ -52,7 +53,8 @@ namespace UnityEngine
 			SetScreen(1024, 768);
 			Application.platform = RuntimePlatform.LinuxPlayer;
 			Application.loadedLevelName = "";
-			SetSaveFolder(Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N")));
+			if (Directory.Exists(tempSave)) Directory.Delete(tempSave, true);
+			SetSaveFolder(tempSave = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N")));
 		}
 
 		public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
