@@ -28,7 +28,7 @@ public class DirectionalPadControls : BaseControls
         Vector2 movement;
         if(dontMoveWhenAttacking && GetAttack())
         {
-            movement = Vector2.zero;
+            return Vector2.zero;
         }
         Vector2 joystick = controller.GetJoystick();
 

@@ -45,7 +45,7 @@ public class Item : Entity
     }
 
     /// <summary>
-    /// The item is hidden here, and the trigger destroys it after the pickup.
+    /// The item is hidden and carried under the actor, and the trigger destroys its pickup parts.
     /// </summary>
     public override void Interact(Entity actor, ActionType type)
     {
@@ -53,6 +53,8 @@ public class Item : Entity
         if (type == ActionType.PickUp && inv != null)
         {
             renderer.enabled = false;
+            transform.parent = actor.transform;
+            RemoveStat("position");
             if (myTreasure != null)
             {
                 myTreasure.SetStat("State", "Collected");

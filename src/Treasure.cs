@@ -1,17 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Adds nothing beyond Entity; the empty Start and Update still register as Unity messages.
+/// Adds nothing beyond Entity; it declares no Start or Update of its own, so Entity's start registers it.
 /// </summary>
 public class Treasure : Entity {
-
-	// Use this for initialization
-	void Start () {
-	
-	}
-	
-	// Update is called once per frame
-	void Update () {
-	
-	}
 }

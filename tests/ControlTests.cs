@@ -89,6 +89,19 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
+    public void DontMoveWhenAttackingHoldsThePlayerInTheFrameOfTheAttack()
+    {
+        var p = StartGame();
+        p.GetComponent<DirectionalPadControls>().dontMoveWhenAttacking = true;
+        Host.SetAxis("Horizontal", 1);
+        Frames(3);
+        Host.SetButton("Fire1", true);
+        // The controller takes the press in its Update after the player's, so the player moves on it a frame later.
+        Frames(2);
+        Assert.Equal(Vector3.zero, V(p));
+    }
+
+    [Fact]
     public void OnMobileAStickTapFiresOnceAndReArmsInTheDeadZone()
     {
         Host.SetPlatform(RuntimePlatform.Android);

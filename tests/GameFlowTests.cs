@@ -158,6 +158,19 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
+    public void ATreasureIsRegisteredSoItsLevelStateIsKept()
+    {
+        StartGame();
+        var chest = new GameObject("Chest").AddComponent<Treasure>();
+        chest.stats = StringTools.ParseVariableList("State=Closed");
+        chest.gameObject.AddComponent<Persistent>().savedVariables = new[] { "State" };
+        Host.Step();
+        chest.SetStat("State", "Collected");
+        GameData.instance.LevelEnded();
+        Assert.Equal("Collected", GameData.instance.GetLevelDataFor("Chest")["State"]);
+    }
+
+    [Fact]
     public void LevelChangeWithoutSavingSpawnsAFreshPlayer()
     {
         StartGame().SetStat("Gold", "5");

@@ -123,6 +123,20 @@ public class InventoryTests : EngineTest
     }
 
     [Fact]
+    public void APickedUpItemIsSavedOnlyInItsCarriersInventory()
+    {
+        StartGame();
+        Host.SetAxis("Vertical", 1);
+        Frames(60);
+        GameData.instance.Save();
+        GameData.loadGame = true;
+        Host.LoadLevel("Start");
+        Host.Step();
+        var coin = (Item)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Item)));
+        Assert.Same(GameData.instance.GetPlayer().transform, coin.transform.parent);
+    }
+
+    [Fact]
     public void OnlyACharacterSetsOffThePickup()
     {
         StartGame();
