@@ -1,6 +1,6 @@
 // The start: the host runs the game on the engine stand-in, one line of standard input a step, and prints what a player sees.
 // A line is "left|right|up|down|fire|wait [frames]", "key <KeyCode> [frames]", "level <name>" or "warning <text>".
-// "--continue" restores the saved game, as the game's menu would; the end of input quits, which saves.
+// "--continue" restores the saved game, as the game's menu would, and starts a new one where none is saved; the end of input quits, which saves.
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,6 +13,11 @@ public static class Program
 		Host.SetSaveFolder(Path.Combine(AppContext.BaseDirectory, "save"));
 		Game.Register();
 		GameData.loadGame = Array.IndexOf(args, "--continue") >= 0;
+		if (GameData.loadGame && !SaveGame.Exists("slot.save"))
+		{
+			Console.WriteLine("no saved game: a new game starts");
+			GameData.loadGame = false;
+		}
 		Host.echo = Array.IndexOf(args, "--log") >= 0;
 		Host.LoadLevel("Start");
 		Host.Step();

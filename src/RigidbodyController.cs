@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves a character through its Rigidbody: SimpleMove sets the horizontal velocity and keeps the
-/// vertical part.
+/// Moves a character through its Rigidbody: SimpleMove sets the horizontal velocity for its frame and
+/// keeps the vertical part; in a frame without SimpleMove the character stands.
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 public class RigidbodyController : MonoBehaviour
@@ -11,6 +11,7 @@ public class RigidbodyController : MonoBehaviour
 	public float groundDistance = 0.2f;
 
 	private Rigidbody body;
+	private bool moved;
 
 	void Awake()
 	{
@@ -37,6 +38,16 @@ public class RigidbodyController : MonoBehaviour
 	public void SimpleMove(Vector3 speed)
 	{
 		body.velocity = new Vector3(speed.x, body.velocity.y, speed.z);
+		moved = true;
+	}
+
+	void FixedUpdate()
+	{
+		if (!moved)
+		{
+			SimpleMove(Vector3.zero);
+		}
+		moved = false;
 	}
 
 	public void SetLookRotation(Quaternion rotation)

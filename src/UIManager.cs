@@ -11,6 +11,7 @@ public class UIManager : UIBase
 	private bool messageShowing;
 	private bool wasPressed;
 	private float achievementEnd;
+	private int shownHitpoints = int.MinValue;
 	
 	public override bool anyKey
 	{
@@ -89,6 +90,9 @@ public class UIManager : UIBase
 	public override void UpdatePlayerHitpoints()
 	{
 		GameCharacter player = GameData.instance.GetPlayer();
+		if (player.hitpoints < shownHitpoints)
+			ShowFloater((shownHitpoints - player.hitpoints).ToString(), player, "damage");
+		shownHitpoints = player.hitpoints;
 		SetProgressBar("hpBar", (float)player.hitpoints / player.maxHitpoints);
 	}
 	
@@ -127,6 +131,7 @@ public class UIManager : UIBase
 	public override void SetTarget(GameCharacter target)
 	{
 		parser.UpdateBindings(target);
+		SetText("targetHp", target.hitpoints.ToString());
 	}
 	
 	public override void ShowAchievement(string text, string icon, string points)
@@ -151,6 +156,11 @@ public class UIManager : UIBase
 	
 	protected override void OnUpdate()
 	{
+		// The hitpoints setter shows each change; this shows HP that a player got from its stats.
+		GameCharacter player = GameData.instance.GetPlayer();
+		if (uiParsed && player != null && player.hitpoints != shownHitpoints)
+			UpdatePlayerHitpoints();
+		
 		if (anyKey && !wasPressed)
 		{
 			messageShowing = false;

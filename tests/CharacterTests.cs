@@ -94,6 +94,19 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
+    public void ACharacterStandsInTheFramesItIsNotMoved()
+    {
+        StartGame();
+        var s = Skeleton;
+        Frames(10);
+        s.Die();
+        Frames(1);
+        Vector3 at = s.transform.position;
+        Frames(10);
+        Assert.Equal(at, s.transform.position);
+    }
+
+    [Fact]
     public void SpeedModifiersAddAndAMultiplierReplacesTheSumBeforeIt()
     {
         StartGame();
@@ -175,12 +188,11 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void ThePlayersDamageShowsOnTheBarNotAsAFloater()
+    public void ThePlayersDamageShowsOnTheBarAndAsAFloater()
     {
         var p = StartGame();
-        int n = Floaters().Count;
         p.ReduceHP(4);
-        Assert.Equal(n, Floaters().Count);
+        Assert.Contains("4", Floaters());
         Assert.Equal(0.6f, Parser.GetElement<UIProgressBar>("hpBar").value, 3);
     }
 

@@ -164,6 +164,8 @@ public class UITests : EngineTest
 	{
 		StartGame();
 		var skeleton = GameObject.Find("Skeleton").GetComponent<GameCharacter>();
+		UIBase.instance.SetTarget(skeleton);
+		Assert.Equal("5", Get<UITextInstance>("targetHp").text);
 		skeleton.ReduceHP(1);
 		UITextInstance floater = Texts().Find(t => t.text == "1");
 		Vector3 start = floater.position, screen = Camera.main.WorldToScreenPoint(skeleton.transform.position + Vector3.up * 0.5f);
@@ -186,6 +188,16 @@ public class UITests : EngineTest
 		Assert.Equal(0.7f, Get<UIProgressBar>("hpBar").value, 3);
 		player.RecoverHP(1);
 		Assert.Equal(0.8f, Get<UIProgressBar>("hpBar").value, 3);
+	}
+
+	[Fact]
+	public void HpBarShowsTheCarriedHpInTheNextLevel()
+	{
+		StartGame().ReduceHP(4);
+		GameData.instance.LoadLevel("Level2");
+		Frames(3);
+		Assert.Equal(0.6f, Get<UIProgressBar>("hpBar").value, 3);
+		Assert.DoesNotContain(Texts(), t => t.text == "4");
 	}
 
 	[Fact]

@@ -89,19 +89,22 @@ namespace UnityEngine
 		public static void Quit() { Broadcast("OnApplicationQuit", null); }
 		public static void SendMessage(string objectName, string method, object value)
 		{
-			GameObject.Find(objectName).SendMessage(method, value);
+			GameObject target = GameObject.Find(objectName);
+			if (target == null) Debug.LogWarning("SendMessage " + method + ": object " + objectName + " not found");
+			else target.SendMessage(method, value);
 		}
 		static void Broadcast(string message, object value)
 		{
 			foreach (var c in SceneObjects().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList()) Call(c, message, value);
 		}
 
-		/// <summary>One frame: Start, physics, Update, coroutines, Invoke, animation, LateUpdate, OnGUI, then destruction and level loads.</summary>
+		/// <summary>One frame: Start, FixedUpdate, physics, Update, coroutines, Invoke, animation, LateUpdate, OnGUI, then destruction and level loads.</summary>
 		public static void Step(float deltaTime = 1 / 60f)
 		{
 			if (levelToLoad != null) LoadPending();
 			Time.Advance(deltaTime);
 			foreach (var b in Live()) if (!b.started) { b.started = true; Call(b, "Start"); }
+			foreach (var b in Live()) Call(b, "FixedUpdate");
 			Physics.Step();
 			foreach (var b in Live()) Call(b, "Update");
 			foreach (var co in coroutines.ToList()) co.Resume();
