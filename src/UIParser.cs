@@ -129,10 +129,10 @@ abstract public class UIParser : MonoBehaviour
 
     public float StringToCoordinate(string input, bool isMinus)
     {
-        // Operators are tried in this order and each split is at the last occurrence, so "-" and
-        // "+" bind loosest and everything evaluates left to right. Example: "10-2*3" splits at "-"
-        // into 10 and "2*3", giving 4.
-        string[] opperations = new string[]{"-", "+", "*", "/"};
+        // Operators are tried in this order and each split is at the last occurrence, so "+" and
+        // "-" bind loosest and everything evaluates left to right. Example: "10-2*3" splits at "-"
+        // into 10 and "2*3", giving 4, and "1-2+3" splits at "+" into "1-2" and 3, giving 2.
+        string[] opperations = new string[]{"+", "-", "*", "/"};
 
         input = input.Trim();
 
@@ -157,14 +157,17 @@ abstract public class UIParser : MonoBehaviour
                     if (left == string.Empty)
                         return StringToCoordinate(right, true);
 
-                    // Handles "a*-b", "a/-b" and "a+-b" by removing the trailing operator from
-                    // left and negating right. Example: "6*-2" gives left "6", right "2" and
-                    // returns -12.
+                    // Handles "a--b", "a*-b" and "a/-b" by removing the trailing operator from
+                    // left and negating right ("a+-b" splits at "+" first). Example: "6*-2" gives
+                    // left "6", right "2" and returns -12.
                     for (int i = 1; i < opperations.Length; i++)
                     {
                         if (left.EndsWith(opperations[i]))
                         {
                             left = left.Substring(0, left.Length - 1);
+
+                            if (opperations[i] == "-")
+                                return StringToCoordinate(left) - -StringToCoordinate(right);
 
                             if (opperations[i] == "*")
                                 return StringToCoordinate(left) * -StringToCoordinate(right);
@@ -272,6 +275,10 @@ abstract public class UIParser : MonoBehaviour
 			positions = new Dictionary<string, Vector2>();
         }
         
+        // Text colours and scales set outside a group are set again by each pass.
+        textColors.Clear();
+        scales.Clear();
+
         bool removeElement = false;
 
         foreach (var command in commands)
@@ -325,7 +332,11 @@ abstract public class UIParser : MonoBehaviour
 
                     case "#else":
                         // '#else' only inverts the current state, so nested '#if' blocks are not
-                        // supported; '#endif' always turns removal off.
+                        // supported; '#endif' always turns removal off. The editor ignores it,
+                        // as it does '#if'.
+                        if (Application.isEditor)
+                            break;
+
                         removeElement = !removeElement;
                         break;
 
@@ -568,8 +579,8 @@ abstract public class UIParser : MonoBehaviour
             // screen "50%-10" becomes "512-10".
             for (; wordStart >= 0 && IsNumeric(s[wordStart]); wordStart--) {}
 
-            if (wordStart < 0)
-                wordStart = 0;
+            // The number starts after the character that stopped the walk, such as an operator.
+            wordStart++;
 
             float amount = float.Parse(s.Substring(wordStart, percIndex - wordStart));
 

@@ -86,9 +86,8 @@ public class UIToolkitParser : UIParser
         joystick.addBackgroundSprite(baseSprite);
         
         joystick.name = name;
-        // Unlike the other creators, joysticks need an active '#group', because currentGroups is
-        // read without a null check.
-        joystick.group = currentGroups[0];
+        if (currentGroups != null)
+            joystick.group = currentGroups[0];
         Scale(joystick);
         return joystick;
     }
@@ -184,7 +183,7 @@ public class UIToolkitParser : UIParser
         if (currentGroups != null)
             textInstance.group = currentGroups[0];
 
-        textInstance.color = Color.white;
+        textInstance.color = color;
 
         // Every colour key contained in the name is applied in turn, so with several matches the
         // last one in dictionary order wins.

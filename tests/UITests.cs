@@ -63,6 +63,20 @@ public class UITests : EngineTest
 		Assert.Equal(new Vector2(100, -100), At("achievementsBox"));
 	}
 
+	[Fact]
+	public void AStickAndAScaleOutsideAGroupSurviveARefresh()
+	{
+		Host.RegisterScene("UI", GameUI.Build);
+		Host.LoadLevel("UI");
+		// A layout of its own, without groups, so no '#endgroup' clears the scale between the passes.
+		typeof(TextAsset).GetProperty("text").SetValue(Parser.UILayout, "#atlas: hud\n#scale: pad, 2\njoystick: pad, 20, 20, stickBase, stick");
+		Parser.SetParsedDelegate(null);
+		Host.Step();
+		Parser.RefreshUI();
+		Assert.Equal(Vector3.one * 2, Get<UIJoystick>("pad").scale);
+		Assert.Equal(0, Host.errors);
+	}
+
 	[Theory]
 	[InlineData(RuntimePlatform.Android, true)]
 	[InlineData(RuntimePlatform.IPhonePlayer, true)]
@@ -97,10 +111,12 @@ public class UITests : EngineTest
 		Assert.Equal(-12, p.StringToCoordinate("6*-2"));
 		Assert.Equal(-4, p.StringToCoordinate("8/-2"));
 		Assert.Equal(-2, p.StringToCoordinate("1+-3"));
+		Assert.Equal(2, p.StringToCoordinate("1-2+3"));
 		Assert.Equal(0, p.StringToCoordinate("nothing"));
 		Assert.Equal(1, Host.errors);
 		Assert.Equal(502, p.ParseCoordinate("50%-10", true));
 		Assert.Equal(374, p.ParseCoordinate("50%-10", false));
+		Assert.Equal(522, p.ParseCoordinate("10+50%", true));
 
 		string command;
 		string[] args;
