@@ -16,7 +16,7 @@ public class AutomateObjectHeight : MonoBehaviour {
         if (Physics.Raycast(downRay, out hitInfo)) {
             CalculateHeightFrom(hitInfo);
         }
-        else if (Physics.Raycast(downRay, out hitInfo)) {
+        else if (Physics.Raycast(new Ray(transform.position, Vector3.up), out hitInfo)) {
             CalculateHeightFrom(hitInfo);
         }
     }

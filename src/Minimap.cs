@@ -113,8 +113,21 @@ public class Minimap : MonoBehaviour
         // Runs only on Repaint, because OnGUI is called once per event.
         if (Event.current.type == EventType.Repaint)
         {
+            // The blocks are drawn into the map texture, in its own pixels, before it is shown.
+            RenderTexture.active = mapTexture;
+            GL.PushMatrix();
+            GL.LoadPixelMatrix(0, width * 4, height * 4, 0);
             UpdateTexture();
+            GL.PopMatrix();
+            RenderTexture.active = null;
             GUI.DrawTexture(new Rect(0, 0, 128, 128), mapTexture, ScaleMode.ScaleAndCrop);
         }
+    }
+
+    private void OnDestroy()
+    {
+        Destroy(mapCamera);
+        Destroy(mapTexture);
+        Destroy(tileTexture);
     }
 }

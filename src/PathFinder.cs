@@ -75,9 +75,11 @@ public class PathFinder {
 		int H = 10 * (Mathf.Abs(p.x - end.x) + Mathf.Abs(p.y - end.y));
 		Node onNode = FindNodeAt(p);
 		if (onNode != null) {
-			// A cheaper route relinks the parent, but G and F are left unchanged.
+			// A cheaper route relinks the parent and takes over its cost.
 			if (node.G + 10 < onNode.G) {
 				onNode.parent = node;
+				onNode.G = node.G + 10;
+				onNode.F = onNode.G + onNode.H;
 			}
 		}
 		else if (map[p.x, p.y] != null) {

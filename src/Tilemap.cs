@@ -198,9 +198,8 @@ public class Tilemap : MonoBehaviour {
 			return GetTileAt(pos).transform.position;
 		}
 
-		// With no tile there, the grid position itself is returned without adding the min offset
-		// back.
-		return new Vector3(pos.x, 0, pos.y);
+		// With no tile there, the grid position is turned back into world space with the min offset.
+		return new Vector3(pos.x + minX, 0, pos.y + minY);
 	}
 	
 	public Tile GetTileAt(Vector2 pos) {

@@ -47,7 +47,7 @@ public class WorldTests : EngineTest
 		Assert.Equal(V(3, 3), m.GetWorldToMapPosition(new Vector3(1.4f, 0, 2.4f)));
 		Assert.Equal(V(0, 0), m.GetTileAt(V(0, 0)).position);
 		Assert.Equal(new Vector3(-1, 0, 0), m.GetWorldPosition(V(1, 1)));
-		Assert.Equal(new Vector3(0, 0, 3), m.GetWorldPosition(V(0, 3)));
+		Assert.Equal(new Vector3(-2, 0, 2), m.GetWorldPosition(V(0, 3)));
 		Assert.Equal(new[] { true, false, false, false }, new[] { V(0, 0), V(3, 1), V(0, 3), V(9, 9) }.Select(m.IsWalkable));
 		Assert.Equal(new[] { false, true, true }, new[] { V(3, 3), V(3, 1), V(0, 3) }.Select(m.IsBlocked));
 		Assert.Equal(new[] { false, true, true }, new[] { V(2, 2), V(1, 1), V(0, 3) }.Select(m.IsShootThrough));
@@ -144,6 +144,8 @@ public class WorldTests : EngineTest
 		Assert.Contains("Block (12, 28, 4, 4)" + white, Host.gui);
 		Assert.Contains("Block (8, 28, 4, 4) RGBA(0.000, 1.000, 0.000, 1.000)", Host.gui);
 		Assert.Contains("Texture (0, 0, 128, 128) ", Host.gui);
+		// The blocks are the map texture's content, so they come with it.
+		Assert.Equal(Host.gui.IndexOf("Texture (0, 0, 128, 128) ") + 1, Host.gui.FindIndex(l => l.StartsWith("Block")));
 		p.transform.position = new Vector3(2, 0, 0);
 		Frames(1);
 		Assert.Equal(14, Host.gui.Count(l => l.EndsWith(gray)));

@@ -17,8 +17,11 @@ namespace UnityEngine
 		public void Apply() { }
 	}
 
+	/// <summary>Holds what was drawn into it while active, until a camera that targets it renders again.</summary>
 	public class RenderTexture : Texture
 	{
+		public static RenderTexture active;
+		internal List<string> drawn = new List<string>();
 		public int width, height, depth;
 		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
 	}
@@ -277,14 +280,26 @@ namespace UnityEngine
 			Host.gui.Add("Button " + position + " " + text);
 			return Host.click.HasValue && position.Contains(Host.click.Value);
 		}
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Host.gui.Add("Texture " + position + " " + image.name); }
+		/// <summary>A render texture's drawing follows it.</summary>
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
+		{
+			Host.gui.Add("Texture " + position + " " + image.name);
+			if (image is RenderTexture) Host.gui.AddRange(((RenderTexture)image).drawn);
+		}
 	}
 
 	public static class Graphics
 	{
 		public static void DrawTexture(Rect screenRect, Texture texture, Rect sourceRect, int left, int right, int top, int bottom, Color color)
 		{
-			Host.gui.Add("Block " + screenRect + " " + color);
+			(RenderTexture.active != null ? RenderTexture.active.drawn : Host.gui).Add("Block " + screenRect + " " + color);
 		}
+	}
+
+	public static class GL
+	{
+		public static void PushMatrix() { }
+		public static void PopMatrix() { }
+		public static void LoadPixelMatrix(float left, float right, float bottom, float top) { }
 	}
 }

@@ -98,7 +98,7 @@ namespace UnityEngine
 			foreach (var c in SceneObjects().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList()) Call(c, message, value);
 		}
 
-		/// <summary>One frame: Start, FixedUpdate, physics, Update, coroutines, Invoke, animation, LateUpdate, OnGUI, then destruction and level loads.</summary>
+		/// <summary>One frame: Start, FixedUpdate, physics, Update, coroutines, Invoke, animation, LateUpdate, cameras (clearing their target textures), OnGUI, then destruction and level loads.</summary>
 		public static void Step(float deltaTime = 1 / 60f)
 		{
 			if (levelToLoad != null) LoadPending();
@@ -117,6 +117,7 @@ namespace UnityEngine
 			foreach (var a in Live().OfType<Animation>()) a.Advance(Time.deltaTime);
 			foreach (var b in Live()) Call(b, "LateUpdate");
 			gui.Clear();
+			foreach (var c in Live().OfType<Camera>()) if (c.targetTexture != null) c.targetTexture.drawn.Clear();
 			foreach (var b in Live()) Call(b, "OnGUI");
 			click = null;
 			foreach (var d in toDestroy.Where(d => d.Item2 <= Time.time).ToList())
