@@ -104,7 +104,7 @@ public class Entity : ExtensibleBehaviour
 	
 	public string GetStat_Safe(string stat)
 	{
-		if(HasStat (stat))
+		if(stats != null && stats.ContainsKey (stat))
 		{
 			return GetStat (stat);
 		}
@@ -167,9 +167,9 @@ public class Entity : ExtensibleBehaviour
 
 	public int AddIntStat(string stat, int amount)
 	{
-		// A missing stat starts from 0, so adding 5 stores "5". Sub-entity values are included in
-		// the sum and then saved into this entity.
-		int val = GetStatAsInt (stat, 0);
+		// A missing stat starts from 0, so adding 5 stores "5". Only the own value is raised;
+		// sub-entity values are added when it is read.
+		int val = stats.ContainsKey (stat) && !string.IsNullOrEmpty (GetStat (stat)) ? int.Parse (GetStat (stat)) : 0;
 		int newVal = val + amount;
 		SetStat (stat, newVal.ToString ());
 		return newVal;

@@ -80,9 +80,9 @@ public class EntityData : MonoBehaviour
 		SerializableDictionary<string,string> dictionary = new SerializableDictionary<string, string>();
 		foreach(string stat in statsAsList)
 		{
-			// A value containing "=" is cut at the second "=". An entry with no "=" throws, and
+			// A value may contain "=", as only the first one splits. An entry with no "=" throws, and
 			// duplicate keys throw.
-			string[] parts = stat.Split ('=');
+			string[] parts = stat.Split (new char[] { '=' }, 2);
 			string key = parts[0].Trim ();
 			string value = parts[1].Trim ();
 			dictionary.Add (key, value);

@@ -450,6 +450,11 @@ public class GameData : ScriptableObject
         if (loadGame)
         {
             savedData = (SerializableDictionary<string, SerializableDictionary<string, string>>)SaveGame.LoadFromFile(slotSaveFile);
+            // A missing or unreadable slot restores nothing.
+            if (savedData == null)
+            {
+                return;
+            }
             foreach (string key in savedData.Keys)
             {
                 if (savedData[key].ContainsKey("position"))

@@ -43,8 +43,11 @@ public class Persistent : MonoBehaviour
         {
             foreach (string saveKey in savedVariables)
             {
-                // Every listed key must be in the saved data, or the indexer throws.
-                myEntity.SetStat(saveKey, data[saveKey]);
+                // A listed key the entity lacked when the level was saved keeps its current value.
+                if (data.ContainsKey(saveKey))
+                {
+                    myEntity.SetStat(saveKey, data[saveKey]);
+                }
             }
         }
     }

@@ -46,15 +46,16 @@ public class CharacterTests : EngineTest
         e.AddSubEntity(a); e.AddSubEntity(b); e.AddSubEntity(b);
         Assert.Equal(6, e.GetStatAsInt("Armor"));
         Assert.True(e.HasStatGroup("Armor"));
-        Assert.Equal(7, e.AddIntStat("Armor", 1));
-        Assert.Equal("7", e.GetStat("Armor"));
+        Assert.Equal(4, e.AddIntStat("Armor", 1));
+        Assert.Equal("4", e.GetStat("Armor"));
+        Assert.Equal(7, e.GetStatAsInt("Armor"));
         e.RemoveSubEntity(a);
-        Assert.Equal(8f, e.GetStatAsFloat("Armor"));
+        Assert.Equal(5f, e.GetStatAsFloat("Armor"));
         Assert.False(e.HasStatGroup("Armor"));
-        // Luck is only on the sub-entity: counted, yet GetStat_Safe fails on the own dictionary.
+        // Luck is only on the sub-entity: counted, while GetStat_Safe reads the own dictionary alone.
         Assert.Equal(2, e.GetStatAsInt("Luck"));
         Assert.Null(e.GetStat_Safe("Luck"));
-        Assert.Equal(1, Host.errors);
+        Assert.Equal(0, Host.errors);
     }
 
     [Fact]
@@ -68,7 +69,7 @@ public class CharacterTests : EngineTest
         var c = Copy();
         Assert.Equal("2", c.GetStat("Gold"));
         Assert.Equal("open", c.GetStat("Door"));
-        Assert.Equal("a", c.GetStat("Code"));
+        Assert.Equal("a=b", c.GetStat("Code"));
     }
 
     [Fact]

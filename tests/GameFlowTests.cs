@@ -139,6 +139,14 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
+    public void ContinuingWithoutASavedSlotStillStartsTheGame()
+    {
+        GameData.loadGame = true;
+        StartGame();
+        Assert.True(GameData.instance.gameRunning);
+    }
+
+    [Fact]
     public void Job03_LevelChangeCarriesThePlayerAndTheLevelState()
     {
         GameCharacter player = StartGame();
@@ -163,11 +171,15 @@ public class GameFlowTests : EngineTest
         StartGame();
         var chest = new GameObject("Chest").AddComponent<Treasure>();
         chest.stats = StringTools.ParseVariableList("State=Closed");
-        chest.gameObject.AddComponent<Persistent>().savedVariables = new[] { "State" };
+        chest.gameObject.AddComponent<Persistent>().savedVariables = new[] { "State", "Key" };
         Host.Step();
         chest.SetStat("State", "Collected");
         GameData.instance.LevelEnded();
         Assert.Equal("Collected", GameData.instance.GetLevelDataFor("Chest")["State"]);
+        // On a revisit the saved state comes back, and the Key it never had is left out.
+        chest.SetStat("State", "Closed");
+        chest.GetComponent<Persistent>().Load(GameData.instance.GetLevelDataFor("Chest"));
+        Assert.Equal("Collected", chest.GetStat("State"));
     }
 
     [Fact]

@@ -298,6 +298,8 @@ public class SystemTests : EngineTest
 	{
 		int frames = AndroidJNI.frames;
 		Assert.Null(new AGSSyncableStringList(new AndroidJavaObject("com.amazon.sync.SyncableStringList")).GetValues());
+		Assert.Null(new AGSSyncableNumberList(new AndroidJavaObject("com.amazon.sync.SyncableNumberList")).GetValues());
+		Assert.Empty(new AGSSyncableStringSet(new AndroidJavaObject("com.amazon.sync.SyncableStringSet")).GetValues());
 		Assert.Equal(frames, AndroidJNI.frames);
 	}
 }
