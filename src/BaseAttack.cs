@@ -138,7 +138,7 @@ public abstract class BaseAttack : ExtensibleBehaviour
     protected virtual void StartAttack()
     {
         // Rewinding restarts the clip from its beginning, so back-to-back attacks replay in full.
-        animation.Rewind(attackAnimationName);
+        animation.Rewind(actualAttackAnimation);
         PlayAttackAnimation();
 
         character.OnAttack(attackIndex);

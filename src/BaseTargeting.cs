@@ -29,7 +29,7 @@ public abstract class BaseTargeting : MonoBehaviour
         var list = new List<T>(); 
         foreach (var entity in GetTargets())
         {
-            if (typeof(T).IsAssignableFrom(entity.GetType()))
+            if (entity != null && typeof(T).IsAssignableFrom(entity.GetType()))
             {
                 list.Add((T)entity);
             }

@@ -333,7 +333,14 @@ public class Controller : MonoBehaviour
 
     public void SetVirtualController(bool b)
     {
-        virtualController = b;
+        // Create sizes the arrays for the new mode; the controller keeps its index and the player
+        // keeps its controller.
+        Controller player = playerController;
+        int nextIndex = lastControllerIndex;
+        lastControllerIndex = myIndex;
+        Create(b);
+        lastControllerIndex = nextIndex;
+        playerController = player;
     }
 
     public bool GetAnyButton()

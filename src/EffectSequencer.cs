@@ -103,6 +103,7 @@ public class EffectSequencer : MonoBehaviour
 		// set.
 		if(_endSequence || complete)
 		{
+			_endSequence = false;
 			SetCurrentPhase (CharacterEvent.None);
 		}
 	}

@@ -29,7 +29,8 @@ public class FollowPlayerControls : BaseControls
     
     public override bool GetAttack()
 	{
-		if((player.cachedPosition - gameCharacter.cachedPosition).sqrMagnitude < attacking.GetAttackRange())
+		float range = attacking.GetAttackRange();
+		if((player.cachedPosition - gameCharacter.cachedPosition).sqrMagnitude < range * range)
 		{
 			return true;
 		}

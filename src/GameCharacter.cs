@@ -125,15 +125,20 @@ public class GameCharacter : Entity
 					renderer.enabled = visible;
 			}
 		}
-		else
+		else if(skinnedMeshRenderer != null)
 		{
 			skinnedMeshRenderer.enabled = visible;
+		}
+		else
+		{
+			base.renderer.enabled = visible;
 		}
 	}
 	
 	public void SetMaterial(Material material)
 	{
-		skinnedMeshRenderer.sharedMaterial = material;
+		if(skinnedMeshRenderer != null)
+			skinnedMeshRenderer.sharedMaterial = material;
 	}
 	
 	// Finishes idle delay by moving
@@ -474,7 +479,7 @@ public class GameCharacter : Entity
 			UIBase.instance.ShowFloater(amount.ToString(), this, "damage");
 		}
 		
-		if(hitpoints <= 0)
+		if(hitpoints <= 0 && !dead)
 		{
 			Die();
 		}
@@ -620,7 +625,7 @@ public class GameCharacter : Entity
 			}
 		}
 		
-		if(HasInteractable() && controls.GetAttack())
+		if(HasInteractable() && controls != null && controls.GetAttack())
 		{
 			interactable.Interact(this, interaction);
 		}
@@ -688,7 +693,7 @@ public class GameCharacter : Entity
 		else
 		{
 			isMoving = false;
-			if((bool)animation)
+			if((bool)animation && animation[idleAnimation] != null)
 			{	
 				animation[idleAnimation].speed = GetAnimationSpeed(idleAnimation);
 				animation.CrossFade(idleAnimation, backgroundCrossFadeLength);
@@ -734,11 +739,11 @@ public class GameCharacter : Entity
 			{
 				if(scaleHitAnimationLength)
 				{
-					if(pushTime > 0)
+					if(pushTime > 0 && animation[anim] != null)
 						animation[anim].speed = 1/pushTime;
 				}
 			}
-			else
+			else if(animation[anim] != null)
 			{
 				animation[anim].speed = 1/time;
 			}

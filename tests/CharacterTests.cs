@@ -146,6 +146,33 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
+    public void ACharacterWithoutSkinnedMeshOrControlsHidesAndUpdates()
+    {
+        var c = new GameObject("Statue").AddComponent<GameCharacter>();
+        c.gameObject.AddComponent<Renderer>();
+        c.startAsActive = false;
+        Frames(1);
+        Assert.False(c.visible);
+        c.isActive = true;
+        c.SetInteractable(c, ActionType.PickUp);
+        Frames(2);
+        Assert.True(c.visible);
+        c.SetMaterial(new Material("Gold"));
+        Assert.Equal(0, Host.errors);
+    }
+
+    [Fact]
+    public void AnIdleVariationWithoutAClipIsNotPlayed()
+    {
+        StartGame().Stop();
+        var s = Skeleton;
+        s.transform.position = new Vector3(10.5f, 0, 0);
+        s.SetIdleAnimationVariation("Angry");
+        Frames(2);
+        Assert.Equal(0, Host.errors);
+    }
+
+    [Fact]
     public void SetAutoVelocityPushesAsGivenUnlessImmobile()
     {
         StartGame();
@@ -182,6 +209,8 @@ public class CharacterTests : EngineTest
         Assert.Equal(0, s.hitpoints);
         Assert.Equal(enemies - 1, GameData.instance.monsters);
         Assert.Equal("Death", Sound(s));
+        s.ReduceHP(1);
+        Assert.Equal(enemies - 1, GameData.instance.monsters);
         Frames(110);
         Assert.True(s);
         Frames(15);

@@ -125,6 +125,16 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
+    public void AVirtualControllerSwitchedToHardwareReadsEveryButton()
+    {
+        var c = Controller.Get(new GameObject("Controller"), true);
+        c.SetVirtualController(false);
+        Host.SetButton("Fire2", true);
+        Frames(1);
+        Assert.True(c.GetAnyButtonDown());
+    }
+
+    [Fact]
     public void SmoothTurnsSwingTheHeadingAndStopWithTheStick()
     {
         var p = StartGame();
@@ -165,6 +175,21 @@ public class ControlTests : EngineTest
         Frames(90);
         Assert.Equal(Vector3.zero, V(c));
         Assert.InRange(c.transform.position.x, 0.95f, 1f);
+    }
+
+    [Fact]
+    public void FollowerAttacksThePlayerWithinItsAttackRange()
+    {
+        StartGame().Stop();
+        var c = new GameObject("Companion").AddComponent<GameCharacter>();
+        c.stats = StringTools.ParseVariableList("Attack Range=2");
+        c.gameObject.AddComponent<EnemyTargeting>();
+        c.gameObject.AddComponent<MeleeAttack>();
+        var f = c.gameObject.AddComponent<FollowPlayerControls>();
+        c.transform.position = new Vector3(1.8f, 0, 0);
+        Assert.True(f.GetAttack());
+        c.transform.position = new Vector3(2.2f, 0, 0);
+        Assert.False(f.GetAttack());
     }
 
     [Fact]
@@ -221,6 +246,7 @@ public class ControlTests : EngineTest
         Object.Destroy(p.gameObject);
         Frames(1);
         Assert.Null(t.GetTarget<GameCharacter>());
+        Assert.Empty(t.GetTargets<GameCharacter>());
         var q = GameData.instance.CreatePlayer(new GameObject("Spawn2").transform);
         Assert.Same(q, t.GetTarget());
     }

@@ -353,6 +353,11 @@ public class WorldTests : EngineTest
 		Frames(1);
 		Assert.Equal(3, Count(c, "Spark"));
 		Assert.Equal(1, Count(c, "Ember"));
+		sequencer.EndSequence();
+		Frames(1);
+		sequencer.SetCurrentPhase(CharacterEvent.Awake);
+		Frames(8);
+		Assert.Equal(5, Count(c, "Spark"));
 	}
 
 	[Fact]
