@@ -180,10 +180,9 @@ public class ControlTests : EngineTest
     [Fact]
     public void FollowerAttacksThePlayerWithinItsAttackRange()
     {
-        StartGame().Stop();
+        StartGame();
         var c = new GameObject("Companion").AddComponent<GameCharacter>();
         c.stats = StringTools.ParseVariableList("Attack Range=2");
-        c.gameObject.AddComponent<EnemyTargeting>();
         c.gameObject.AddComponent<MeleeAttack>();
         var f = c.gameObject.AddComponent<FollowPlayerControls>();
         c.transform.position = new Vector3(1.8f, 0, 0);
