@@ -20,7 +20,7 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void Job06_StatsAreSetReadTypedAndRemoved()
+    public void StatsAreSetReadTypedAndRemoved()
     {
         var e = Barrel("Hitpoints=3\nSpeed=1.5");
         e.SetStat("Gold", "4");
@@ -83,7 +83,7 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void Job07_CharacterMovesWhereItsControlsPointAtItsSpeed()
+    public void CharacterMovesWhereItsControlsPointAtItsSpeed()
     {
         StartGame();
         var s = Skeleton;
@@ -190,7 +190,7 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void Job08_DamageAndHealingChangeHitpointsAndDeathRemovesTheEnemy()
+    public void DamageAndHealingChangeHitpointsAndDeathRemovesTheEnemy()
     {
         StartGame();
         var s = Skeleton;
@@ -252,7 +252,7 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void Job09_AHitPushesStunsAndFlinches()
+    public void AHitPushesStunsAndFlinches()
     {
         var p = StartGame();
         var s = Skeleton;
@@ -336,7 +336,7 @@ public class CharacterTests : EngineTest
     }
 
     [Fact]
-    public void Job10_ExperienceRaisesTheLevelOneStepPerAward()
+    public void ExperienceRaisesTheLevelOneStepPerAward()
     {
         var s = Spawn("Skeleton", 0);
         Assert.Equal(1, s.GetLevel());

@@ -32,7 +32,7 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
-    public void Job15_SkeletonFollowsThenStandsThenChargesThePlayer()
+    public void SkeletonFollowsThenStandsThenChargesThePlayer()
     {
         StartGame().Stop();
         var s = Skeleton;
@@ -72,7 +72,7 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
-    public void Job16_KeyboardMovesThePlayerRelativeToTheCameraAndAttacks()
+    public void KeyboardMovesThePlayerRelativeToTheCameraAndAttacks()
     {
         var p = StartGame();
         var d = p.GetComponent<DirectionalPadControls>();
@@ -166,7 +166,7 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
-    public void Job17_FollowerWalksToThePlayerAndStopsAtItsThreshold()
+    public void FollowerWalksToThePlayerAndStopsAtItsThreshold()
     {
         StartGame().Stop();
         var c = Build<FollowPlayerControls>("Companion", 4, "Movement Speed=2\nThreshold=1");
@@ -234,7 +234,7 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
-    public void Job18_EnemyTargetingPicksThePlayerAndFiltersByType()
+    public void EnemyTargetingPicksThePlayerAndFiltersByType()
     {
         var p = StartGame();
         var t = Skeleton.GetComponent<EnemyTargeting>();
@@ -259,7 +259,7 @@ public class ControlTests : EngineTest
     }
 
     [Fact]
-    public void Job19_MeleeAttackHitsTheTargetInRange()
+    public void MeleeAttackHitsTheTargetInRange()
     {
         var p = StartGame();
         var s = Charging(p, 0.4f);

@@ -24,7 +24,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job01_StartBootsTheGame()
+    public void StartBootsTheGame()
     {
         Achievements.IncreaseAchievementCount("collector", 3);
         StartGame();
@@ -114,7 +114,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job02_SavedSlotIsRestored()
+    public void SavedSlotIsRestored()
     {
         GameCharacter player = StartGame();
         player.transform.position = new Vector3(2, 0, 1);
@@ -147,7 +147,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job03_LevelChangeCarriesThePlayerAndTheLevelState()
+    public void LevelChangeCarriesThePlayerAndTheLevelState()
     {
         GameCharacter player = StartGame();
         player.SetStat("Gold", "5");
@@ -234,7 +234,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job04_SessionValuesAreKeptByKey()
+    public void SessionValuesAreKeptByKey()
     {
         GameData.instance.Set("Gold", "1");
         GameData.instance.Set("Gold", "2");
@@ -248,7 +248,7 @@ public class GameFlowTests : EngineTest
     }
 
     [Fact]
-    public void Job05_EnemiesAreCountedAndFound()
+    public void EnemiesAreCountedAndFound()
     {
         new GameObject("Debug").AddComponent<DebugView>();
         Entity target = Plain("Target", 0, "Size=0");

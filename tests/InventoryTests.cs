@@ -25,7 +25,7 @@ public class InventoryTests : EngineTest
     }
 
     [Fact]
-    public void Job11_EquippedItemsCountOnTheWearer()
+    public void EquippedItemsCountOnTheWearer()
     {
         GameCharacter player = Player();
         var inventory = player.GetComponent<Inventory>();
@@ -108,7 +108,7 @@ public class InventoryTests : EngineTest
     }
 
     [Fact]
-    public void Job12_PlayerWalkingIntoTheCoinPicksItUp()
+    public void PlayerWalkingIntoTheCoinPicksItUp()
     {
         GameCharacter player = StartGame();
         player.quests.AddQuest(Quest.Load("FindTheCoin"));

@@ -38,7 +38,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job13_PickingUpTheCoinCompletesTheShippedQuest()
+	public void PickingUpTheCoinCompletesTheShippedQuest()
 	{
 		var p = StartGame();
 		var quests = p.GetComponent<Quests>();
@@ -71,7 +71,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job14_EventGivesAnItemAndItsChecksRunInOrder()
+	public void EventGivesAnItemAndItsChecksRunInOrder()
 	{
 		var p = StartGame();
 		var door = Door();
@@ -141,7 +141,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job21_AchievementCountsRecordsAndLookups()
+	public void AchievementCountsRecordsAndLookups()
 	{
 		Assert.Equal("Collector", Achievements.GetName("collector"));
 		Assert.Equal("20", Achievements.GetPoints("collector"));
@@ -173,7 +173,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job22_StringsAndParsing()
+	public void StringsAndParsing()
 	{
 		Assert.Equal("Find the coin!", Strings.Get("intro"));
 		Assert.Equal("DERP DERP DERP", Strings.Get("no such id"));
@@ -202,7 +202,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job23_AnimationLayersSetOnTheCharacter()
+	public void AnimationLayersSetOnTheCharacter()
 	{
 		var a = StartGame().animation;
 		Assert.Equal(new[] { 0, 0, 1, 1, 1 }, new[] { "idle", "run", "attack", "hit1", "hit2" }.Select(n => a[n].layer));
@@ -216,7 +216,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job30_DebugViewShowsItsDataAndHides()
+	public void DebugViewShowsItsDataAndHides()
 	{
 		StartGame();
 		DebugView.Set("Level", "1");
@@ -244,7 +244,7 @@ public class SystemTests : EngineTest
 	}
 
 	[Fact]
-	public void Job31_SyncedNumberReadsBackInEachForm()
+	public void SyncedNumberReadsBackInEachForm()
 	{
 		var n = new AGSSyncableNumber(new AndroidJavaObject("com.amazon.sync.SyncableNumber"));
 		Assert.False(n.IsSet());

@@ -32,7 +32,7 @@ public class UITests : EngineTest
 	}
 
 	[Fact]
-	public void Job24_ParsesTheShippedLayout()
+	public void ParsesTheShippedLayout()
 	{
 		ParseLayout(RuntimePlatform.LinuxPlayer);
 		Assert.Equal(new Vector2(20, -20), At("hpBar"));
@@ -129,7 +129,7 @@ public class UITests : EngineTest
 	}
 
 	[Fact]
-	public void Job25_StickAndActionButtonDriveThePlayer()
+	public void StickAndActionButtonDriveThePlayer()
 	{
 		Host.SetPlatform(RuntimePlatform.Android);
 		GameCharacter player = StartGame();

@@ -39,7 +39,7 @@ public class WorldTests : EngineTest
 	static Vector2 V(float x, float y) { return new Vector2(x, y); }
 
 	[Fact]
-	public void Job26_TilemapBuiltFromChildTilesAnswersQueries()
+	public void TilemapBuiltFromChildTilesAnswersQueries()
 	{
 		var m = Map(-2, -1, "....", ".#.o", "..g.", " ...");
 		Assert.Equal(new[] { 4, 4 }, new[] { m.Width, m.Height });
@@ -114,7 +114,7 @@ public class WorldTests : EngineTest
 	}
 
 	[Fact]
-	public void Job27_PathGoesAroundWallsStraightOrDiagonally()
+	public void PathGoesAroundWallsStraightOrDiagonally()
 	{
 		Assert.Equal("0,1 0,2 1,2 2,2 3,2 3,1", Path(0, 1, 3, 1, false, "....", ".##.", "...."));
 		Assert.Equal("0,0 1,1 2,2", Path(0, 0, 2, 2, true, "...", "...", "..."));
@@ -130,7 +130,7 @@ public class WorldTests : EngineTest
 	}
 
 	[Fact]
-	public void Job28_MinimapDiscoversAroundTheCharacterAndDrawsIt()
+	public void MinimapDiscoversAroundTheCharacterAndDrawsIt()
 	{
 		var p = StartGame();
 		p.SetStat("sight", "2");
@@ -153,7 +153,7 @@ public class WorldTests : EngineTest
 	}
 
 	[Fact]
-	public void Job29_CameraFollowsThePlayerWithDamping()
+	public void CameraFollowsThePlayerWithDamping()
 	{
 		var p = StartGame();
 		var f = p.GetComponent<FollowMe>();
@@ -299,7 +299,7 @@ public class WorldTests : EngineTest
 	static int Count(GameCharacter c, string name) { return c.transform.Cast<Transform>().Count(t => t.name == name); }
 
 	[Fact]
-	public void Job20_EffectSequenceRunsEveryEffectInTimeOrder()
+	public void EffectSequenceRunsEveryEffectInTimeOrder()
 	{
 		StartGame();
 		var spark = Host.RegisterPrefab("Prefabs/Effects/Spark", () => new GameObject("Spark"));
