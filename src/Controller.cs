@@ -195,25 +195,25 @@ public class Controller : MonoBehaviour
             {
                 joystics[0] = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
 
-                buttons[0] = Input.GetButton("Fire1");
-                buttonsUp[0] = Input.GetButtonUp("Fire1");
-                buttonsDown[0] = Input.GetButtonDown("Fire1");
+                buttons[BUTTON_A] = Input.GetButton("Fire1");
+                buttonsUp[BUTTON_A] = Input.GetButtonUp("Fire1");
+                buttonsDown[BUTTON_A] = Input.GetButtonDown("Fire1");
 
-                buttons[1] = Input.GetButton("Fire2");
-                buttonsUp[1] = Input.GetButtonUp("Fire2");
-                buttonsDown[1] = Input.GetButtonDown("Fire2");
+                buttons[BUTTON_B] = Input.GetButton("Fire2");
+                buttonsUp[BUTTON_B] = Input.GetButtonUp("Fire2");
+                buttonsDown[BUTTON_B] = Input.GetButtonDown("Fire2");
 
-                buttons[3] = Input.GetButton("Fire4");
-                buttonsUp[3] = Input.GetButtonUp("Fire4");
-                buttonsDown[3] = Input.GetButtonDown("Fire4");
+                buttons[BUTTON_Y] = Input.GetButton("Fire4");
+                buttonsUp[BUTTON_Y] = Input.GetButtonUp("Fire4");
+                buttonsDown[BUTTON_Y] = Input.GetButtonDown("Fire4");
 
-                buttons[4] = Input.GetButton("L1");
-                buttonsUp[4] = Input.GetButtonUp("L1");
-                buttonsDown[4] = Input.GetButtonDown("L1");
+                buttons[BUTTON_L1] = Input.GetButton("L1");
+                buttonsUp[BUTTON_L1] = Input.GetButtonUp("L1");
+                buttonsDown[BUTTON_L1] = Input.GetButtonDown("L1");
 
-                buttons[6] = Input.GetButton("R1");
-                buttonsUp[6] = Input.GetButtonUp("R1");
-                buttonsDown[6] = Input.GetButtonDown("R1");
+                buttons[BUTTON_R1] = Input.GetButton("R1");
+                buttonsUp[BUTTON_R1] = Input.GetButtonUp("R1");
+                buttonsDown[BUTTON_R1] = Input.GetButtonDown("R1");
             }
         }
         // A direction tap fires once when the stick leaves the dead zone. It re-arms only after
@@ -222,31 +222,31 @@ public class Controller : MonoBehaviour
         Vector2 joystick = GetJoystick();
 
         //UP
-        if (axisReset[0] && !taps[0] && joystick.y > deadZone.y)
+        if (axisReset[UP] && !taps[UP] && joystick.y > deadZone.y)
         {
-            taps[0] = true;
-            axisReset[0] = false;
+            taps[UP] = true;
+            axisReset[UP] = false;
         }
 
         //DOWN
-        if (axisReset[1] && !taps[1] && joystick.y < -deadZone.y)
+        if (axisReset[DOWN] && !taps[DOWN] && joystick.y < -deadZone.y)
         {
-            taps[1] = true;
-            axisReset[1] = false;
+            taps[DOWN] = true;
+            axisReset[DOWN] = false;
         }
 
         //LEFT
-        if (axisReset[2] && !taps[2] && joystick.x < -deadZone.x)
+        if (axisReset[LEFT] && !taps[LEFT] && joystick.x < -deadZone.x)
         {
-            taps[2] = true;
-            axisReset[2] = false;
+            taps[LEFT] = true;
+            axisReset[LEFT] = false;
         }
 
         //RIGHT
-        if (axisReset[3] && !taps[3] && joystick.x > deadZone.x)
+        if (axisReset[RIGHT] && !taps[RIGHT] && joystick.x > deadZone.x)
         {
-            taps[3] = true;
-            axisReset[3] = false;
+            taps[RIGHT] = true;
+            axisReset[RIGHT] = false;
         }
 
 
@@ -254,14 +254,14 @@ public class Controller : MonoBehaviour
         // axis inside the dead zone.
         if (Mathf.Abs(joystick.y) < deadZone.y)
         {
-            axisReset[0] = true;
-            axisReset[1] = true;
+            axisReset[UP] = true;
+            axisReset[DOWN] = true;
         }
 
         if (Mathf.Abs(joystick.x) < deadZone.x)
         {
-            axisReset[2] = true;
-            axisReset[3] = true;
+            axisReset[LEFT] = true;
+            axisReset[RIGHT] = true;
         }
     }
     

@@ -10,6 +10,6 @@ public class StatModifierState : CharacterState {
 	/// it.
 	/// </summary>
 	public override int type {
-		get { return 4; }
+		get { return STAT_MODIFIER; }
 	}
 }

@@ -5,6 +5,6 @@ public class StunnedState : CharacterState {
 	/// Type code 1 identifies the stunned state.
 	/// </summary>
 	public override int type {
-		get { return 1; }
+		get { return STUNNED; }
 	}
 }
