@@ -713,8 +713,8 @@ public class GameCharacter : Entity
 		// character.
 		if(attacker is GameCharacter)
 		{
-			var attack = attacker as GameCharacter;
-			Hit(attack, cachedPosition - attack.cachedPosition);
+			var attackingCharacter = attacker as GameCharacter;
+			Hit(attackingCharacter, cachedPosition - attackingCharacter.cachedPosition);
 		}
 	}
 	

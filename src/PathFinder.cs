@@ -167,12 +167,12 @@ public class PathFinder {
 
 		openList.Add(startNode);
 
-		int gi = 0;
+		int iterations = 0;
 		pathFound = false;
 		// Caps the search at about 1000 expansions; if the cap is hit, pathFound stays false and
 		// null is returned.
-		while (Traverse() && gi++ < 1000) {
-			if (gi == 1000) {
+		while (Traverse() && iterations++ < 1000) {
+			if (iterations == 1000) {
 				Debug.Log("lol");
 			}
 		}

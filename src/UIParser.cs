@@ -734,14 +734,14 @@ abstract public class UIParser : MonoBehaviour
             {
                 case "joystick":
                     var uiTextureInfo = UIToolkit.instances[currentAtlas].textureInfoForFilename(arguments[3]);
-                    float size2 = uiTextureInfo.frame.height;
+                    float joystickSize = uiTextureInfo.frame.height;
                     Vector2 dead = Vector2.zero;
 
                     //no deadzone specified
                     if (arguments.Length > 6)
                         dead = ParseVector2(arguments, 6);
 
-                    obj = CreateJoystick(name, position, dead, size2, arguments[3], arguments[4]);
+                    obj = CreateJoystick(name, position, dead, joystickSize, arguments[3], arguments[4]);
                     break;
 
                 case "radiobutton":
@@ -754,24 +754,24 @@ abstract public class UIParser : MonoBehaviour
                     break;
 
                 case "bar":
-                    int width = 0, height = 0;
+                    int offsetX = 0, offsetY = 0;
                     Vector2 offset = ParseVector2(arguments, 6);
-                    width = (int)offset.x;
-                    height = (int)offset.y;
+                    offsetX = (int)offset.x;
+                    offsetY = (int)offset.y;
 
                     if (UI.instance.resolution != UI.Resolution.HD)
                     {
                         // Pixel offsets in the layout are given at HD size. Non-percent values are
                         // halved for Normal and quartered for other resolutions.
                         if (!arguments[6].Contains("%"))
-                            width /= UI.instance.resolution == UI.Resolution.Normal ? 2 : 4;
+                            offsetX /= UI.instance.resolution == UI.Resolution.Normal ? 2 : 4;
 
                         if (!arguments[7].Contains("%"))
-                            height /= UI.instance.resolution == UI.Resolution.Normal ? 2 : 4;                        
+                            offsetY /= UI.instance.resolution == UI.Resolution.Normal ? 2 : 4;                        
 
                     }
                     
-                    obj = CreateBar(name, position, arguments[3], arguments[4], arguments.Length > 5 ? bool.Parse(arguments[5]) : false, width, height);
+                    obj = CreateBar(name, position, arguments[3], arguments[4], arguments.Length > 5 ? bool.Parse(arguments[5]) : false, offsetX, offsetY);
                     break;
 
                 case "sprite":
