@@ -95,8 +95,7 @@ public abstract class BaseAttack : ExtensibleBehaviour
 
     public float GetAttackRange()
     {
-        float attackRange = character.GetStatAsFloat("Attack Range", 1); 
-        return attackRange;
+        return character.GetStatAsFloat("Attack Range", 1);
     }
 
     /// <summary>

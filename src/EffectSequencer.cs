@@ -91,8 +91,7 @@ public class EffectSequencer : MonoBehaviour
 		{
 			foreach(EffectSequence sequence in currentSequences)
 			{
-				bool complete2 = sequence.Run (character, timeElapsed);
-				if(!complete2)
+				if(!sequence.Run (character, timeElapsed))
 				{
 					complete = false;
 				}

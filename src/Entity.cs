@@ -358,14 +358,13 @@ public class Entity : ExtensibleBehaviour
 
 	public float GetSqrDistanceTo(Vector3 position)
 	{
-		float dd = GetDifferenceTo(position).sqrMagnitude;
-		return dd;
+		return GetDifferenceTo(position).sqrMagnitude;
 	}
 	
 	public Vector2 screenPosition
 	{
 		get {
-			Vector2 pos = (Vector2)mainCamera.WorldToScreenPoint(myTransform.position);
+			Vector2 pos = mainCamera.WorldToScreenPoint(myTransform.position);
 			// Converts the screen position to a top-left origin for GUI coordinates.
 			pos.y = Screen.height - pos.y;
 			return pos;

@@ -677,7 +677,7 @@ public class GameCharacter : Entity
 		if(controller.isGrounded && (ccVelocity.sqrMagnitude > velocityThreshold || movementVelocity.sqrMagnitude > velocityThreshold))
 		{
 			isMoving = true;
-			if((bool)animation && animation[runAnimation] != null)
+			if(animation && animation[runAnimation] != null)
 			{
 				float animSpeed = GetAnimationSpeed(runAnimation);
 				
@@ -693,7 +693,7 @@ public class GameCharacter : Entity
 		else
 		{
 			isMoving = false;
-			if((bool)animation && animation[idleAnimation] != null)
+			if(animation && animation[idleAnimation] != null)
 			{	
 				animation[idleAnimation].speed = GetAnimationSpeed(idleAnimation);
 				animation.CrossFade(idleAnimation, backgroundCrossFadeLength);

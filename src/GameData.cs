@@ -437,8 +437,7 @@ public class GameData : ScriptableObject
 
     public SerializableDictionary<string, string> GetPlayerData()
     {
-        SerializableDictionary<string, string> data = (SerializableDictionary<string, string>)SaveGame.LoadFromFile(playerSaveFile);
-        return data;
+        return (SerializableDictionary<string, string>)SaveGame.LoadFromFile(playerSaveFile);
     }
 
     /// <summary>
@@ -495,8 +494,7 @@ public class GameData : ScriptableObject
         // save here
         if (savePlayer)
         {
-            SerializableDictionary<string, string> playerCharacterData = player.GetSaveData();
-            SaveGame.SaveToFile(playerCharacterData, playerSaveFile);
+            SaveGame.SaveToFile(player.GetSaveData(), playerSaveFile);
             if (levelDatas != null) {
                 SaveGame.SaveToFile(levelDatas, levelSaveFile);
             }

@@ -79,8 +79,7 @@ public class Inventory : MonoBehaviour
             string[] itemNames = StringTools.ParseCommaSeparatedList(stats);
             foreach (string name in itemNames)
             {
-                Item o = Item.Load(name.Trim());
-                AddPrefab(o);
+                AddPrefab(Item.Load(name.Trim()));
             }
         }
         string equippedItems = myCharacter.GetStat("equipped");

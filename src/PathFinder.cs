@@ -64,10 +64,7 @@ public class PathFinder {
 	private void AddTile(Node node, int x, int y) {
 		PointStruct p = new PointStruct(node.position.x + x, node.position.y + y);
 
-		int upper0 = map.GetUpperBound(0);
-		int upper1 = map.GetUpperBound(1);
-
-		if (p.x < 0 || p.y < 0 || p.x > upper0 || p.y > upper1) {
+		if (p.x < 0 || p.y < 0 || p.x > map.GetUpperBound(0) || p.y > map.GetUpperBound(1)) {
 			return;
 		}
 

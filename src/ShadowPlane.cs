@@ -128,8 +128,7 @@ public class ShadowPlane : MonoBehaviour
 		{
 			// Below the ground, alpha drops by the depth divided by the divider. With a divider of
 			// 5, a depth of 1 gives the original alpha minus 0.2.
-			float d = Mathf.Abs (difference / fadeSpeedDivider);
-			currentAlpha = originalAlpha - d;
+			currentAlpha = originalAlpha - Mathf.Abs (difference / fadeSpeedDivider);
 			SetAlpha (currentAlpha);
 		}
 	}

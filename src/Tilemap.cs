@@ -133,7 +133,6 @@ public class Tilemap : MonoBehaviour {
 	/// </summary>
 	private void GenerateMap() {
 		// Assign correct x,y positions
-		int i = 0;
 		// Min starts at 0, so the origin always lies inside the grid even if every tile is offset
 		// from it.
 		minX = 0;
@@ -141,7 +140,6 @@ public class Tilemap : MonoBehaviour {
 		int maxX = 0;
 		int maxY = 0;
 		foreach (Transform child in transform) {
-			++i;
 			var t = (Tile)child.GetComponent(typeof(Tile));
 			if (t != null) {
 				t.SetPosition((int)Mathf.Round(child.position.x), (int)Mathf.Round(child.position.z));

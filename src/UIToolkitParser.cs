@@ -75,8 +75,7 @@ public class UIToolkitParser : UIParser
 
         var info = UIToolkit.instances[atlas].textureInfoForFilename(element);
 
-        UnityEngine.Vector2 size = new UnityEngine.Vector2(info.frame.width * UI.instance.customScale, info.frame.height * UI.instance.customScale);
-        return size;
+        return new UnityEngine.Vector2(info.frame.width * UI.instance.customScale, info.frame.height * UI.instance.customScale);
     }
 
     protected override object CreateJoystick(string name, UnityEngine.Vector2 position, UnityEngine.Vector2 deadZone, float size, string baseSprite, string stickSprite)

@@ -220,7 +220,7 @@ public class UITests : EngineTest
 	public void FadesReachTheirTarget()
 	{
 		StartGame();
-		var ui = (MonoBehaviour)UIBase.instance;
+		var ui = UIBase.instance;
 		var fade = Get<UISprite>("fade");
 		Assert.Equal(Color.clear, fade.color);
 		ui.StartCoroutine(UIBase.instance.Fade(Color.black, 0.5f));

@@ -120,8 +120,7 @@ namespace UnityEngine
 		{
 			JsonElement c;
 			if (e.TryGetProperty("class", out c)) type = FindType(c.GetString());
-			var so = ScriptableObject.CreateInstance(type, o => { o.name = name; Fill(o, e); });
-			return so;
+			return ScriptableObject.CreateInstance(type, o => { o.name = name; Fill(o, e); });
 		}
 
 		static Type FindType(string name)
