@@ -22,7 +22,8 @@ public class AutomateObjectHeight : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only y changes, set to the point hit below. With no hit, the position stays as it was.
+    /// Only y changes, set to the point hit below, or above when nothing is below. With no hit,
+    /// the position stays as it was.
     /// </summary>
     private void CalculateHeightFrom(RaycastHit hitInfo) {
         float height = hitInfo.point.y;

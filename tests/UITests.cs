@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 24 (UIToolkitParser on the shipped layout) and 25 (UIManager, the game's UIBase).</summary>
+/// <summary>UIToolkitParser on the shipped layout, and UIManager, the game's UIBase.</summary>
 public class UITests : EngineTest
 {
 	static UIToolkitParser Parser { get { return GameObject.Find("UI").GetComponent<UIToolkitParser>(); } }
